@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class HurdleDetection : MonoBehaviour {
+
+	public static int health = 100;
+}
