@@ -63,7 +63,7 @@ public static class Example
 				return "";
 			case "show":
 				if (args.Length > 0)
-					return Show(Find(args[0]), "");
+					return Show(Find(string.Join(" ", args)), "");
 				return "scene " + Application.loadedLevelName + ", timeScale " + Time.timeScale
 					+ "\nprefs " + string.Join(" ", PlayerPrefs.ints.Select(p => p.Key + "=" + p.Value))
 					+ "\nads banner " + MoPubAds.bannerShown + ", interstitials asked " + MoPubAds.interstitialsAsked + "\n"
@@ -204,8 +204,8 @@ public static class Example
 		for (int i = 0; i < 10; i++)
 		{
 			var p = gpc.positions[i] = Make("Position" + (i + 1), positions);
-			p.transform.position = new Vector3(i * 200, 0, i * 10);
-			p.transform.rotation = Quaternion.Euler(0, i * 36, 0);
+			p.transform.position = new Vector3(100 + i * 200, 0, i * 10);
+			p.transform.rotation = Quaternion.Euler(0, 18 + i * 36, 0);
 			var level = Make("Level" + (i + 1), gpc.levelObjects, false);
 			for (int j = 0; j < 10; j++)
 			{
