@@ -393,7 +393,8 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		public static float deltaTime, timeScale = 1, time;
+		public static float deltaTime, timeScale = 1;
+		internal static float time;
 	}
 
 	public static class PlayerPrefs
