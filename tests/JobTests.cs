@@ -32,6 +32,16 @@ public class JobTests
 	static string Text(string name) => Find(name).GetComponent<Text>().text;
 	static int Count(string name) => Run("show").Split('\n').Count(line => line.StartsWith(name));
 
+	// What a win, a fail and a crash share: the clip, the controls hidden, the ads asked, time frozen.
+	static void AssertEnded(string clip)
+	{
+		Assert.Equal(clip, Find("Main Camera").GetComponent<AudioSource>().played.name);
+		Assert.Null(Find("GameControls"));
+		Assert.True(MoPubAds.bannerShown);
+		Assert.Equal(1, MoPubAds.interstitialsAsked);
+		Assert.Equal(0, Time.timeScale);
+	}
+
 	[Fact]
 	public void J19_BulletGoesAfterThreeSecondsOrAtItsHitLeavingOneSparkPerContact()
 	{
@@ -214,16 +224,12 @@ public class JobTests
 	{
 		Run("pref LevelOpen 1; pref TotalCash 9800; pref SharkDead 200");
 		Play(1, "hit Enemy1 10; hit Enemy2 10; hit Enemy3 10; hit Enemy4 10; wait 2.1");
-		Assert.Equal("win", Find("Main Camera").GetComponent<AudioSource>().played.name);
+		AssertEnded("win");
 		Assert.Equal(10000, PlayerPrefs.GetInt("TotalCash"));
 		Assert.Equal(200, PlayerPrefs.GetInt("LevelCash"));
 		Assert.Equal(2, PlayerPrefs.GetInt("LevelOpen"));
 		Assert.Equal("Points Earned: 200", Text("PointsText"));
 		Assert.Equal("Time Elapsed: 2 sec", Text("TimeText"));
-		Assert.Null(Find("GameControls"));
-		Assert.Equal(0, Time.timeScale);
-		Assert.True(MoPubAds.bannerShown);
-		Assert.Equal(1, MoPubAds.interstitialsAsked);
 		var gp = Find("GameController").GetComponent<GooglePlugin>();
 		Assert.Equal(2 + 1 + 201, gp.bestScore);
 		Assert.Equal(new[] { 2, 5 }, gp.achievements);
@@ -278,11 +284,7 @@ public class JobTests
 		Assert.Null(Find("FailPanel"));
 		Run("wait 0.2");
 		Assert.Equal("Mission Failed", Text("FailText"));
-		Assert.Equal("fail", Find("Main Camera").GetComponent<AudioSource>().played.name);
-		Assert.Null(Find("GameControls"));
-		Assert.True(MoPubAds.bannerShown);
-		Assert.Equal(1, MoPubAds.interstitialsAsked);
-		Assert.Equal(0, Time.timeScale);
+		AssertEnded("fail");
 	}
 
 	[Fact]
@@ -290,11 +292,7 @@ public class JobTests
 	{
 		Play(1, "wait 1; press Crashed");
 		Assert.NotNull(Find("CrashPanel"));
-		Assert.Equal("fail", Find("Main Camera").GetComponent<AudioSource>().played.name);
-		Assert.Null(Find("GameControls"));
-		Assert.True(MoPubAds.bannerShown);
-		Assert.Equal(1, MoPubAds.interstitialsAsked);
-		Assert.Equal(0, Time.timeScale);
+		AssertEnded("fail");
 	}
 
 	[Fact]
