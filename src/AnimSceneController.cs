@@ -198,9 +198,8 @@ public class AnimSceneController : MonoBehaviour {
 	{
 		if(isFade)
 		{
-			// Unity colour alpha runs 0 to 1, so this bound is always true while fading in; alpha
-			// simply keeps climbing by 0.075 per frame for as long as isFade holds.
-			if(fadePanel.transform.GetComponent<Image>().color.a < 255)
+			// Unity colour alpha runs 0 to 1; fading in adds 0.075 per frame until it reaches 1.
+			if(fadePanel.transform.GetComponent<Image>().color.a < 1)
 			{
                 fadePanel.transform.GetComponent<Image>().color += new Color(0f, 0f, 0f, 0.075f);
 			}

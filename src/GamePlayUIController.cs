@@ -164,6 +164,7 @@ public class GamePlayUIController : MonoBehaviour {
         }
         else
         {
+            Time.timeScale = 1f;
             Application.LoadLevel("Level_Selection");
         }
     

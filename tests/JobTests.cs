@@ -90,9 +90,9 @@ public class JobTests
 		Run("pref LevelNo 2; load Objective_Scene; wait 1.2; press OnFade; wait 0.5");
 		var fade = Find("FadePanel").GetComponent<Image>();
 		Assert.True(fade.color.a > 1);
-		Run("wait 0.9");
+		Run("wait 0.5");
 		Assert.InRange(fade.color.a, 0, 1);
-		Run("wait 0.1");
+		Run("wait 0.5");
 		Assert.False(fade.gameObject.activeSelf);
 		var anim = Find("AnimScene").GetComponent<AnimSceneController>();
 		Run("press OnButtonOK; wait 1");
@@ -338,9 +338,10 @@ public class JobTests
 		Assert.Equal(1, Time.timeScale);
 		Assert.Equal(0, EnemyRobotScript.enemyDead);
 		Assert.Equal("Objective_Scene", Application.loadedLevelName);
-		Play(10, "wait 0.1; press OnButtonNextLevel");
+		Play(10, "wait 0.1; press Win; press OnButtonNextLevel");
 		Assert.Equal("Level_Selection", Application.loadedLevelName);
 		Assert.Equal(10, PlayerPrefs.GetInt("LevelNo"));
+		Assert.Equal(1, Time.timeScale);
 	}
 
 	[Fact]
