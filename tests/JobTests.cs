@@ -43,7 +43,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J19_BulletGoesAfterThreeSecondsOrAtItsHitLeavingOneSparkPerContact()
+	public void BulletGoesAfterThreeSecondsOrAtItsHitLeavingOneSparkPerContact()
 	{
 		Play(1, "wait 1; hit Enemy1 10; hit Enemy2 10; hit Enemy3 10");
 		Assert.Equal(0, Count("PlayerBullet"));
@@ -70,7 +70,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J1_BriefingTypesTheMissionOfTheLevel()
+	public void BriefingTypesTheMissionOfTheLevel()
 	{
 		Run("pref LevelNo 7; load Objective_Scene; wait 1");
 		Assert.Null(Find("MissionPanel"));
@@ -85,7 +85,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J2_OkStopsTheBriefingFadesAndLoadsTheLevel()
+	public void OkStopsTheBriefingFadesAndLoadsTheLevel()
 	{
 		Run("pref LevelNo 2; load Objective_Scene; wait 1.2; press OnFade; wait 0.5");
 		var fade = Find("FadePanel").GetComponent<Image>();
@@ -104,7 +104,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J3_CameraFollowsARandomTargetEveryFiveSeconds()
+	public void CameraFollowsARandomTargetEveryFiveSeconds()
 	{
 		Run("load Objective_Scene; wait 4.9");
 		var follow = Find("Main Camera").GetComponent<SmoothFollow>();
@@ -119,7 +119,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J4_OnlyTheLevelsObjectsShowAndTheCarStandsAtItsPosition()
+	public void OnlyTheLevelsObjectsShowAndTheCarStandsAtItsPosition()
 	{
 		Play(3);
 		var levels = Find("LevelObjects").transform;
@@ -133,7 +133,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J5_HudShowsKillsTimeCashAndTheLevelImage()
+	public void HudShowsKillsTimeCashAndTheLevelImage()
 	{
 		Play(5, "pref TotalCash 1234; wait 2; hit Enemy1 10; wait 0.1");
 		Assert.Equal("Remaining Enemies : 1/ 7", Text("RemainingEnemies"));
@@ -144,7 +144,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J6_StartResetsTheCountersAndShowsTheCarControls()
+	public void StartResetsTheCountersAndShowsTheCarControls()
 	{
 		GamePlayUIController.isCarSelected = false;
 		HurdleDetection.health = 5;
@@ -165,7 +165,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J7_AnEnemyInRangeFacesThePlayerAndShootsEachSecond()
+	public void AnEnemyInRangeFacesThePlayerAndShootsEachSecond()
 	{
 		Play(2, "wait 1");
 		var near = Find("Enemy1");
@@ -191,7 +191,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J8_TenHitsKillAnEnemyOnceAndItGoesTwoSecondsLater()
+	public void TenHitsKillAnEnemyOnceAndItGoesTwoSecondsLater()
 	{
 		Play(1, "hit Enemy1 9; wait 0.1");
 		var enemy = Find("Enemy1");
@@ -220,7 +220,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J9_KillingTheTargetWinsTheLevel()
+	public void KillingTheTargetWinsTheLevel()
 	{
 		Run("pref LevelOpen 1; pref TotalCash 9800; pref SharkDead 200");
 		Play(1, "hit Enemy1 10; hit Enemy2 10; hit Enemy3 10; hit Enemy4 10; wait 2.1");
@@ -278,7 +278,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J10_FailShowsTheFailPanelAfterASecond()
+	public void FailShowsTheFailPanelAfterASecond()
 	{
 		Play(1, "press CallFail; wait 0.9");
 		Assert.Null(Find("FailPanel"));
@@ -288,7 +288,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J11_CrashShowsTheCrashPanel()
+	public void CrashShowsTheCrashPanel()
 	{
 		Play(1, "wait 1; press Crashed");
 		Assert.NotNull(Find("CrashPanel"));
@@ -296,7 +296,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J12_PauseFreezesTheLevelAndResumeUndoesIt()
+	public void PauseFreezesTheLevelAndResumeUndoesIt()
 	{
 		Play(1, "wait 1; press OnButtonPause");
 		Assert.Equal(0, Time.timeScale);
@@ -326,7 +326,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J13_NextLevelBriefsTheNextOneUntilTheLast()
+	public void NextLevelBriefsTheNextOneUntilTheLast()
 	{
 		Run("pref LevelOpen 4");
 		Play(4, "hit Enemy1 10; wait 0.1; press OnButtonPause");
@@ -345,7 +345,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J14_RestartBriefsTheLevelAgain()
+	public void RestartBriefsTheLevelAgain()
 	{
 		Play(2, "hit Enemy1 10; wait 0.1; press OnButtonRestartLevel");
 		Assert.Equal("Objective_Scene", Application.loadedLevelName);
@@ -354,7 +354,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J15_MainMenuLoadsWithTimeRunning()
+	public void MainMenuLoadsWithTimeRunning()
 	{
 		Play(1, "press OnButtonPause; press OnButtonMainMenu");
 		Assert.Equal("Main_Menu", Application.loadedLevelName);
@@ -362,7 +362,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J16_ResetTurnsTheCarByTheUisRotationComponents()
+	public void ResetTurnsTheCarByTheUisRotationComponents()
 	{
 		Play(1);
 		var ui = Find("UI").transform;
@@ -372,7 +372,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J17_HeadlightsSwitchOnThenOff()
+	public void HeadlightsSwitchOnThenOff()
 	{
 		Play(1, "press OnBtnLightPress");
 		Assert.NotNull(Find("Headlights"));
@@ -381,7 +381,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J18_InstructionTextShowsForItsSeconds()
+	public void InstructionTextShowsForItsSeconds()
 	{
 		Play(1, "press ShowInsText Go 1.5; wait 1.4");
 		var text = Find("InsText");
@@ -392,7 +392,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J20_HealthBarFacesTheWayTheCameraFaces()
+	public void HealthBarFacesTheWayTheCameraFaces()
 	{
 		Play(1);
 		var cam = Find("Main Camera").transform;
