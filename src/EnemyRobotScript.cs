@@ -74,24 +74,18 @@ public class EnemyRobotScript : MonoBehaviour {
             mp.isActive = false;
             enemyDead++;
 
-			if(transform.gameObject.transform.tag == "Robot")
+			if(tag == "Robot")
 			{
-				int i = PlayerPrefs.GetInt("RoboDead");
-				
 				// Lifetime kill counts per enemy type are kept in PlayerPrefs and later summed for
 				// the leaderboard score and achievement thresholds.
 				PlayerPrefs.SetInt("RoboDead",(PlayerPrefs.GetInt ("RoboDead") + 1));
 			}
-			else if(transform.gameObject.transform.tag == "Shark")
+			else if(tag == "Shark")
 			{
-				int i = PlayerPrefs.GetInt("SharkDead");
-				
 				PlayerPrefs.SetInt("SharkDead",(PlayerPrefs.GetInt ("SharkDead") + 1));
 			}
-			else if(transform.gameObject.transform.tag == "EnemyCar")
+			else if(tag == "EnemyCar")
 			{
-				int i = PlayerPrefs.GetInt("CarDead");
-				
 				PlayerPrefs.SetInt("CarDead",(PlayerPrefs.GetInt ("CarDead") + 1));
 			}
 			StartCoroutine (Wait ());
