@@ -123,7 +123,7 @@ public class GamePlayUIController : MonoBehaviour {
 	public void ShowInsText(string ins, float time)
 	{
 		insText.gameObject.SetActive (true);
-		insText.text = ins.ToString();
+		insText.text = ins;
         StartCoroutine(InsWait(time));
     }
 
