@@ -37,7 +37,7 @@ public class AnimSceneController : MonoBehaviour {
 	public bool isFade = false;
    
     int lvlNo;
-    int l;
+    int charIndex;
 
     void Awake () {
 		
@@ -142,35 +142,35 @@ public class AnimSceneController : MonoBehaviour {
 		// mid-fade can leave the fade panel active.
 		StopAllCoroutines();
 		isMissionTyping = false;
-		StartCoroutine(MissionCorutine(showtime, str));
+		StartCoroutine(MissionCoroutine(showtime, str));
 	}
 
 	/// <summary>
 	/// Types one character per call, then re-launches itself until missionOne sets isMissionTyping;
 	/// at 0.1 s per character an 80-character message takes about 8 seconds.
 	/// </summary>
-	IEnumerator MissionCorutine(float t, string str)
+	IEnumerator MissionCoroutine(float t, string str)
 	{
 		if(!isMissionTyping)
 		{
 			yield return new WaitForSeconds(t);    
 			GetComponent<AudioSource>().PlayOneShot(clip);
 			missionOne(str);  
-			StartCoroutine(MissionCorutine(t, str));
+			StartCoroutine(MissionCoroutine(t, str));
 		}
 	}
 
 	/// <summary>
-	/// The index l is never reset, so a second message on the same component resumes from where the
+	/// charIndex is never reset, so a second message on the same component resumes from where the
 	/// first stopped.
 	/// </summary>
 	public void missionOne(string st)
 	{
-		if(l<st.Length){
+		if(charIndex<st.Length){
 			// Reads from the field mission1 rather than st; the two must hold the same text or the
 			// typed characters and the length check disagree.
-			missionText.text = missionText.text + mission1[l];
-			l++;
+			missionText.text = missionText.text + mission1[charIndex];
+			charIndex++;
 		}else
 		{
 			isMissionTyping = true;
